@@ -1,0 +1,128 @@
+using Microsoft.Win32;
+using System;
+using System.ComponentModel;
+using System.Data;
+using System.Diagnostics;
+using System.IO;
+using System.Windows.Forms;
+using System.Xml.Serialization;
+
+namespace NativeGameDataProvider.XMLData
+{
+	/// <summary>
+	/// Describes a patch. Open returns null when the installed version already meets the required
+	/// one, and update info otherwise.
+	/// </summary>
+	public class StandardPatch : BaseData, ModInfoInterface
+    {
+        protected const string uninstallRoot = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\";
+        protected const string uninstallRootx64 = @"SOFTWARE\Wow6432Node\Microsoft\Windows\CurrentVersion\Uninstall\";
+
+        public string KeyName;
+        public string ExeName;
+        public string DisplayVersion;
+        public string FileVersion;
+        public bool UseUpdater;
+
+        public string Description;
+        public string url;
+
+        public override IGameData Open()
+        {
+            bool installed = false;   
+
+            RegistryKey key = LocalMachine.OpenSubKey(uninstallRoot + KeyName);
+            if (key == null)
+                key = LocalMachine.OpenSubKey(uninstallRootx64 + KeyName);
+
+            if (key == null)
+                installed = false;
+            else
+            {
+                string version;
+                string requiredVersion;
+
+                // FileVersion, when set, takes precedence: the executable's file version is
+                // compared instead of the registry DisplayVersion.
+                if (FileVersion != null)
+                {
+                    requiredVersion = FileVersion;
+                    // A missing InstallLocation makes Path.Combine throw here.
+                    string installLocation = key.GetValue("InstallLocation") as string;
+                    string fileLocation = Path.Combine(installLocation, ExeName).ToLower();
+                    version = FileVersionInfo.GetVersionInfo(fileLocation).FileVersion;
+                }
+                else
+                {
+                    requiredVersion = DisplayVersion;
+                    version = (string)key.GetValue("DisplayVersion");
+                }
+
+                if (PatchIsInstalled(requiredVersion, version))
+                {
+                    installed = true;
+                    // Null tells callers nothing needs installing.
+                    return null;
+                }
+            }
+
+            return new GameUpdateInfo(this, installed);  
+        }
+
+        public string KeyNameProperty { get { return KeyName; } }
+        public string ExeNameProperty { get { return ExeName; } }
+        public bool UseUpdaterProperty { get { return UseUpdater; } }
+        public string DescriptionProperty { get { return Description; } }
+        public string UrlProperty { get { return url; } }
+
+        /// <summary>
+        /// Compares dotted or comma-separated versions part by part. For example, required 1.5
+        /// against current 1.4.2 gives false because 4 &lt; 5, and current 1.5 against required
+        /// 1.5.1 gives true because current runs out of parts.
+        /// </summary>
+        private static bool PatchIsInstalled(string requiredVersion, string currentVersion)
+        {
+            try
+            {
+                string[] required = requiredVersion.Split(new char[] { '.', ',' });
+                string[] current = currentVersion.Split(new char[] { '.', ',' });
+
+                for (int i = 0; i < required.Length; i++)
+                {
+                    // A current version with fewer parts counts as installed.
+                    if (i >= current.Length)
+                        return true;
+
+                    try
+                    {
+                        int requiredInt = Convert.ToInt32(required[i]);
+                        int currentInt = Convert.ToInt32(current[i]);
+
+                        // Only a lower part fails; a higher part does not end the loop, so later
+                        // parts are still checked.
+                        if (currentInt < requiredInt)
+                            return false;
+                    }
+                    catch
+                    {
+                        // Non-numeric parts fall back to ordinal string order, with the result
+                        // inverted: a current part that sorts lower reports installed.
+                        int cmp = string.Compare(current[i], required[i]);
+                        if (cmp < 0)
+                            return true;
+
+                        if (cmp > 0)
+                            return false;
+                    }
+                }
+            }
+            catch (Exception)
+            {
+                // Any other failure, such as a null version, counts as not installed.
+                return false;
+            }
+
+            return true;
+        }        
+    }
+}
