@@ -22,7 +22,7 @@ namespace Zentevik.velbeLio.Incubator.Utils
         /// <summary>
         /// Default name of the registry value containing the package installation directory
         /// </summary>
-        public const string DefaultInstallDirValueName = @"Installdir";
+        public const string DefaultInstallDirValueName = @"InstallDir";
 
         /// <summary>
         /// Adds the folder where this currently executable resides to the specified path list.

@@ -11,7 +11,7 @@ namespace NativeGameDataProvider
     {
         List<string> SupportedEffects;
 
-        public NativeGameProfile(string[] effects)
+        public NativeGameProfile(params string[] effects)
         {
             // Copies the array, so later changes to it do not affect the profile.
             SupportedEffects = new List<string>(effects);

@@ -98,21 +98,21 @@ namespace NativeGameDataProvider.XMLData
                         int requiredInt = Convert.ToInt32(required[i]);
                         int currentInt = Convert.ToInt32(current[i]);
 
-                        // Only a lower part fails; a higher part does not end the loop, so later
-                        // parts are still checked.
+                        // The first part that differs decides.
                         if (currentInt < requiredInt)
                             return false;
+                        if (currentInt > requiredInt)
+                            return true;
                     }
                     catch
                     {
-                        // Non-numeric parts fall back to ordinal string order, with the result
-                        // inverted: a current part that sorts lower reports installed.
+                        // Non-numeric parts fall back to string order.
                         int cmp = string.Compare(current[i], required[i]);
                         if (cmp < 0)
-                            return true;
+                            return false;
 
                         if (cmp > 0)
-                            return false;
+                            return true;
                     }
                 }
             }

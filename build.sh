@@ -1,0 +1,19 @@
+#!/usr/bin/env bash
+# Builds everything into bin/: the native stand-ins in stubs/ and every project of velbeLio.sln.
+# "./build.sh test" then runs the tests on a registry of their own (HOME and MONO_REGISTRY_PATH
+# point at a temporary folder).
+set -euo pipefail
+cd "$(dirname "$0")"
+mkdir -p bin
+for lib in advapi32 user32 uxtheme mscoree; do
+  gcc -shared -fPIC -O2 -o "bin/lib$lib.so" "stubs/$lib.c" -lpthread
+done
+cp bin/libuser32.so bin/libUser32.so
+dotnet build velbeLio.sln -nologo -v q
+if [ "${1:-}" = test ]; then
+  scratch=$(mktemp -d)
+  trap 'rm -rf "$scratch"' EXIT
+  export DOTNET_CLI_HOME="$HOME" NUGET_PACKAGES="${NUGET_PACKAGES:-$HOME/.nuget/packages}"
+  HOME="$scratch/home" MONO_REGISTRY_PATH="$scratch/registry" MONO_IOMAP=all \
+    dotnet test tests/velbeLio.Tests.csproj --no-build -nologo
+fi
