@@ -1,4 +1,4 @@
-namespace Zentevik.velbeLio.Incubator.ControlPanel
+namespace Zentevik.velbeLio.Incubator.ControlPanel.Panels.HomePagePanel
 {
     using System;
     using System.Diagnostics;
