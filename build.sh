@@ -9,6 +9,7 @@ for lib in advapi32 user32 uxtheme mscoree; do
   gcc -shared -fPIC -O2 -o "bin/lib$lib.so" "stubs/$lib.c" -lpthread
 done
 cp bin/libuser32.so bin/libUser32.so
+gcc -O2 -o bin/rentaTo stubs/launcher.c $(pkg-config --cflags --libs mono-2)
 dotnet build velbeLio.sln -nologo -v q
 if [ "${1:-}" = test ]; then
   scratch=$(mktemp -d)

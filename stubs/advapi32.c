@@ -5,8 +5,9 @@
  *   HKEY_LOCAL_MACHINE -> $MONO_REGISTRY_PATH/LocalMachine (default /etc/mono/registry/LocalMachine)
  *   HKEY_CURRENT_USER  -> $HOME/.mono/registry/CurrentUser
  * RegNotifyChangeKeyValue watches the key's folder (and its subfolders when asked) with inotify
- * and, on the first change that the filter names, drops Mono's cached values of the changed key
- * and signals the caller's event through the running Mono, once, as Windows does.
+ * and, on the first change that the filter names, signals the caller's event through the running
+ * Mono, once, as Windows does. For a value change it first drops Mono's cached values of that key,
+ * so that what another process wrote is read.
  */
 #define _GNU_SOURCE
 #include <ctype.h>
@@ -167,6 +168,7 @@ static void *wait_for_change(void *arg)
     char buf[4096] __attribute__((aligned(__alignof__(struct inotify_event))));
     const char *changed = NULL;
     char changedDir[PATH_MAX];
+    int valueChanged = 0;
     while (!w->key->closed && !changed) {
         struct pollfd p = { w->fd, POLLIN, 0 };
         if (poll(&p, 1, 250) <= 0)
@@ -187,14 +189,15 @@ static void *wait_for_change(void *arg)
             if ((isKey && (w->filter & REG_NOTIFY_CHANGE_NAME)) || (isValue && (w->filter & REG_NOTIFY_CHANGE_LAST_SET))) {
                 snprintf(changedDir, sizeof changedDir, "%s", dir);
                 changed = changedDir;
+                valueChanged = !isKey;
                 break;
             }
         }
     }
     if (changed && !w->key->closed) {
-        if (w->filter & REG_NOTIFY_CHANGE_LAST_SET)
+        if (valueChanged)
             usleep(100000); /* let the writer finish values.xml */
-        signal_mono(w->event, changed);
+        signal_mono(w->event, valueChanged ? changed : NULL);
     }
     close(w->fd);
     for (int i = 0; i < w->count; i++)

@@ -1,0 +1,29 @@
+/*
+ * Stand-in for the Windows program loader: a native program, built as bin/rentaTo, that runs the
+ * managed program of the same name beside it (bin/rentaTo.exe) in Mono, as "mono rentaTo.exe"
+ * would. On Windows the process carries the program's name; Debian's Mono names another
+ * "mono rentaTo.exe" process "mono-sgen", and the control panel's single-instance check
+ * (Process.GetProcessesByName("rentaTo")) would not see it.
+ */
+#include <limits.h>
+#include <stdio.h>
+#include <stdlib.h>
+#include <unistd.h>
+
+int mono_main(int argc, char **argv);
+
+int main(int argc, char **argv)
+{
+    char self[PATH_MAX], program[PATH_MAX + 4];
+    ssize_t n = readlink("/proc/self/exe", self, sizeof self - 1);
+    if (n <= 0)
+        return 1;
+    self[n] = 0;
+    snprintf(program, sizeof program, "%s.exe", self);
+    char **args = calloc(argc + 2, sizeof *args);
+    args[0] = argv[0];
+    args[1] = program;
+    for (int i = 1; i < argc; i++)
+        args[i + 1] = argv[i];
+    return mono_main(argc + 1, args);
+}
