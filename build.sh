@@ -9,12 +9,15 @@ for lib in advapi32 user32 uxtheme mscoree; do
   gcc -shared -fPIC -O2 -o "bin/lib$lib.so" "stubs/$lib.c" -lpthread
 done
 cp bin/libuser32.so bin/libUser32.so
+gcc -shared -fPIC -O2 -o bin/libDirectControlInterfaces.so stubs/DirectControlInterfaces.c -lpthread -ldl
+cp stubs/sc bin/sc
+[ -f bin/DirectControlDevices.txt ] || cp stubs/DirectControlDevices.txt bin/
 gcc -O2 -o bin/rentaTo stubs/launcher.c $(pkg-config --cflags --libs mono-2)
 dotnet build velbeLio.sln -nologo -v q
 if [ "${1:-}" = test ]; then
   scratch=$(mktemp -d)
   trap 'rm -rf "$scratch"' EXIT
   export DOTNET_CLI_HOME="$HOME" NUGET_PACKAGES="${NUGET_PACKAGES:-$HOME/.nuget/packages}"
-  HOME="$scratch/home" MONO_REGISTRY_PATH="$scratch/registry" MONO_IOMAP=all \
+  PATH="$PWD/bin:$PATH" HOME="$scratch/home" MONO_REGISTRY_PATH="$scratch/registry" MONO_IOMAP=all \
     dotnet test tests/velbeLio.Tests.csproj --no-build -nologo
 fi

@@ -39,6 +39,7 @@ typedef struct {
     int fd;
     int filter;
     void *event;
+    void *domain; /* the caller's application domain */
     int wd[MAX_WATCHES];
     char *dirs[MAX_WATCHES];
     int count;
@@ -142,9 +143,8 @@ static void *corlib_method(const char *space, const char *name, const char *meth
     return klass ? ((fn_method)dlsym(RTLD_DEFAULT, "mono_class_get_method_from_name"))(klass, method, 1) : NULL;
 }
 
-static void signal_mono(void *event, const char *changedDir)
+static void signal_mono(void *domain, void *event, const char *changedDir)
 {
-    void *domain = ((fn_p)dlsym(RTLD_DEFAULT, "mono_get_root_domain"))();
     void *thread = ((fn_pp)dlsym(RTLD_DEFAULT, "mono_thread_attach"))(domain);
     fn_invoke invoke = (fn_invoke)dlsym(RTLD_DEFAULT, "mono_runtime_invoke");
     void *exc = NULL;
@@ -197,7 +197,7 @@ static void *wait_for_change(void *arg)
     if (changed && !w->key->closed) {
         if (valueChanged)
             usleep(100000); /* let the writer finish values.xml */
-        signal_mono(w->event, valueChanged ? changed : NULL);
+        signal_mono(w->domain, w->event, valueChanged ? changed : NULL);
     }
     close(w->fd);
     for (int i = 0; i < w->count; i++)
@@ -215,6 +215,7 @@ int RegNotifyChangeKeyValue(void *hKey, int bWatchSubtree, int dwNotifyFilter, v
     w->key = key;
     w->filter = dwNotifyFilter;
     w->event = hEvent;
+    w->domain = ((fn_p)dlsym(RTLD_DEFAULT, "mono_domain_get"))();
     w->fd = inotify_init1(IN_CLOEXEC);
     if (w->fd < 0) {
         free(w);
