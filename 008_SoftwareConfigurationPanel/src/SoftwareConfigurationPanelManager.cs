@@ -85,9 +85,9 @@ namespace SoftwareConfigurationPanel
       // Get assembly paths from installed packages information
       List<string> assemblyPaths = new List<string>();
       velbeLioPackagesPathFinder.AddInstalledPackagesPaths(Registry.LocalMachine,
-        @"SOFTWARE\velbeLio\Updater\InstalledPackages", "Installdir", assemblyPaths);
+        @"SOFTWARE\velbeLio\Updater\InstalledPackages", "InstallDir", assemblyPaths);
       velbeLioPackagesPathFinder.AddInstalledPackagesPaths(Registry.CurrentUser,
-        @"SOFTWARE\velbeLio\Updater\InstalledPackages", "Installdir", assemblyPaths);
+        @"SOFTWARE\velbeLio\Updater\InstalledPackages", "InstallDir", assemblyPaths);
       velbeLioPackagesPathFinder.AddCurrentAssemblyPath(assemblyPaths);
 
       foreach (string assemblyPath in assemblyPaths)
