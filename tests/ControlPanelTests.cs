@@ -182,10 +182,10 @@ namespace velbeLio.Tests
         {
             using (var form = Start(null))
             {
-                var dialogs = Ui.CloseDialogs(() => Ui.Click(Ui.Find<LinkLabel>(form, "helpLabel")));
+                Control home = form.Controls["homePagePanel"];
+                var dialogs = Ui.CloseDialogs(() => Ui.Click(Ui.Find<LinkLabel>(home, "helpLabel")));
                 Assert.Contains("velbeLio_UserGuide.chm", Assert.Single(dialogs));
 
-                Control home = form.Controls["homePagePanel"];
                 MethodInfo onHelp = typeof(Control).GetMethod("OnHelpRequested", BindingFlags.NonPublic | BindingFlags.Instance);
                 dialogs = Ui.CloseDialogs(() => onHelp.Invoke(home, new object[] { new HelpEventArgs(Point.Empty) }));
                 Assert.Contains("could not", Assert.Single(dialogs).Replace("An error occurred when trying to find", "could not"));
