@@ -15,9 +15,11 @@ cp stubs/sc bin/sc
 gcc -O2 -o bin/rentaTo stubs/launcher.c $(pkg-config --cflags --libs mono-2)
 dotnet build velbeLio.sln -nologo -v q
 if [ "${1:-}" = test ]; then
-  scratch=$(mktemp -d)
+  scratch=/tmp/velbelio-test-$$
+  mkdir -p "$scratch"
   trap 'rm -rf "$scratch"' EXIT
+  mkdir "$scratch/tmp"
   export DOTNET_CLI_HOME="$HOME" NUGET_PACKAGES="${NUGET_PACKAGES:-$HOME/.nuget/packages}"
-  PATH="$PWD/bin:$PATH" HOME="$scratch/home" MONO_REGISTRY_PATH="$scratch/registry" MONO_IOMAP=all \
-    dotnet test tests/velbeLio.Tests.csproj --no-build -nologo
+  TMPDIR="$scratch/tmp" PATH="$PWD/bin:$PATH" HOME="$scratch/home" MONO_REGISTRY_PATH="$scratch/registry" MONO_IOMAP=all \
+    dotnet test tests/velbeLio.Tests.csproj --no-build -nologo "${@:2}"
 fi

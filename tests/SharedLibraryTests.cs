@@ -143,6 +143,8 @@ namespace velbeLio.Tests
             File.WriteAllText(byHand, "");
             Assert.True(scanner.IsNative(byHand, "The Example Window 2"));
             Assert.True(scanner.GetAvailableGames().ContainsKey(byHand));
+            File.Delete(byHand);
+            Assert.False(scanner.GetAvailableGames().ContainsKey(byHand));
             Fixture.Uninstall("ExampleNativeGame");
         }
 

@@ -8,6 +8,7 @@ using System.ComponentModel;
 using System.Drawing;
 using Microsoft.Win32;
 using norteTec.Localization;
+using PlatformCS;
 
 namespace norteTec {
 	public class MainForm : Form {
@@ -38,13 +39,13 @@ namespace norteTec {
 			AppIcon.DoubleClick += new EventHandler(onDoubleClick);
 			this.setTrayIconVisible();
 			try {
-				m_RegistryMonitor = new RegistryMonitor(RegistryMonitor.HKEY_CURRENT_USER, REGKEY_UPDATER);
+				m_RegistryMonitor = new RegistryMonitor(RegistryMonitor.HKEY_CURRENT_USER, REGKEY_UPDATER, false, RegistryMonitor.MonitorOptions.ChangingValues);
 			} catch (Exception ex) {
 				MessageBox.Show(DaemonLocalization.DaemonProblem + "\n" + ex.Message + "\n" + DaemonLocalization.Reinstall, DaemonLocalization.ProgramError, MessageBoxButtons.OK, MessageBoxIcon.Error);
 				return;
 			}
 			m_RegistryMonitor.RegistryChanged += new EventHandler(onRegistryKeyChanged);
-			m_RegistryMonitor.startMonitor();
+			m_RegistryMonitor.Start();
 			m_AlwaysShow = false;
 
 			//Allow form to receive Copy Data window messages
@@ -189,6 +190,8 @@ namespace norteTec {
 
 		private void onRegistryKeyChanged(object sender, EventArgs e) {
 			this.setTrayIconVisible();
+			// The monitor signals once per Start: re-arm it for the next change.
+			m_RegistryMonitor.Start();
 		}
 
 		protected override void Dispose(bool disposing) {

@@ -1,0 +1,71 @@
+extern alias daemon;
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using Xunit;
+using daemon::norteTec;
+
+namespace velbeLio.Tests
+{
+    public class DaemonTests : IDisposable
+    {
+        const string Updater = @"HKEY_CURRENT_USER\SOFTWARE\velbeLio\Updater";
+        readonly MainForm form;
+        readonly NotifyIcon icon;
+        int shown;
+
+        public DaemonTests()
+        {
+            form = new MainForm();
+            form.HasShownNotification += (s, e) => shown++;
+            icon = (NotifyIcon)Ui.Field(form, "AppIcon");
+        }
+
+        public void Dispose()
+        {
+            form.Close();
+            form.Dispose();
+            icon.Dispose();
+            Registry.CurrentUser.DeleteSubKeyTree(@"SOFTWARE\velbeLio\Updater", false);
+        }
+
+        void Invoke(string method, params object[] args)
+        {
+            typeof(MainForm).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, args);
+        }
+
+        /// <summary>Delivers a notification as WM_COPYDATA, in the block layout the README states.</summary>
+        void Notify(string title, string command, string arguments)
+        {
+            string block = string.Join("\0", title, "Text of " + title, "Info", "5", command, arguments) + "\0";
+            IntPtr data = Marshal.StringToHGlobalUni(block);
+            IntPtr copydata = Marshal.AllocHGlobal(3 * IntPtr.Size);
+            Marshal.WriteIntPtr(copydata, IntPtr.Zero);
+            Marshal.WriteInt32(copydata, IntPtr.Size, block.Length * 2);
+            Marshal.WriteIntPtr(copydata, 2 * IntPtr.Size, data);
+            object[] args = { Message.Create(form.Handle, 0x4A, (IntPtr)BalloonItem.CopydataIdentifier, copydata) };
+            Invoke("DefWndProc", args);
+        }
+
+        System.Collections.Generic.Queue<BalloonItem> Queue
+        {
+            get { return (System.Collections.Generic.Queue<BalloonItem>)Ui.Field(form, "m_QueuedNotifications"); }
+        }
+
+        [Fact]
+        public void TheTrayIconFollowsTheSettingEveryTime()
+        {
+            Assert.True(icon.Visible);
+            foreach (int value in new[] { 0, 1, 0 })
+            {
+                Registry.SetValue(Updater, "AlwaysShowNotificationIcon", value);
+                Assert.True(Ui.Pump(() => icon.Visible == (value == 1)), "AlwaysShowNotificationIcon " + value);
+            }
+        }
+    }
+}
