@@ -148,7 +148,11 @@ static void signal_mono(void *domain, void *event, const char *changedDir)
     void *thread = ((fn_pp)dlsym(RTLD_DEFAULT, "mono_thread_attach"))(domain);
     fn_invoke invoke = (fn_invoke)dlsym(RTLD_DEFAULT, "mono_runtime_invoke");
     void *exc = NULL;
-    void *drop = corlib_method("Microsoft.Win32", "KeyHandler", "Drop");
+    /* KeyHandler.Drop(string dir), not its Drop(RegistryKey) overload */
+    void *desc = ((fn_ppp)dlsym(RTLD_DEFAULT, "mono_method_desc_new"))("Microsoft.Win32.KeyHandler:Drop(string)", (void *)1);
+    void *image = ((fn_p)dlsym(RTLD_DEFAULT, "mono_get_corlib"))();
+    void *handler = ((fn_pppp)dlsym(RTLD_DEFAULT, "mono_class_from_name"))(image, "Microsoft.Win32", "KeyHandler");
+    void *drop = handler ? ((fn_ppp)dlsym(RTLD_DEFAULT, "mono_method_desc_search_in_class"))(desc, handler) : NULL;
     if (drop && changedDir) {
         void *str = ((fn_ppp)dlsym(RTLD_DEFAULT, "mono_string_new"))(domain, (void *)changedDir);
         void *args[] = { str };

@@ -22,6 +22,7 @@ namespace velbeLio.Tests
         public DaemonTests()
         {
             form = new MainForm();
+            form.Show();
             form.HasShownNotification += (s, e) => shown++;
             icon = (NotifyIcon)Ui.Field(form, "AppIcon");
         }
@@ -66,6 +67,30 @@ namespace velbeLio.Tests
                 Registry.SetValue(Updater, "AlwaysShowNotificationIcon", value);
                 Assert.True(Ui.Pump(() => icon.Visible == (value == 1)), "AlwaysShowNotificationIcon " + value);
             }
+        }
+    
+
+        /// <summary>Clicks the balloon on screen (Mono draws it as a window of its own).</summary>
+        static void ClickBalloon()
+        {
+            Form balloon = Application.OpenForms.Cast<Form>().Single(f => f.GetType().Name == "BalloonWindow");
+            typeof(Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(balloon, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0) });
+        }
+
+        [Fact]
+        public void NotificationsQueueAndAClickRunsTheCommand()
+        {
+            string marker = Path.Combine(Fixture.NewFolder(), "clicked");
+            Notify("First", "touch", marker);
+            Notify("Second", "touch", marker + "2");
+            Assert.Equal(new[] { "First", "Second" }, Queue.Select(i => i.Title));
+            Assert.Equal(1, shown);
+
+            ClickBalloon();
+            Assert.True(Ui.Pump(() => File.Exists(marker)));
+            Assert.False(File.Exists(marker + "2"));
+
         }
     }
 }

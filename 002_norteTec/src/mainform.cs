@@ -189,7 +189,8 @@ namespace norteTec {
 		}
 
 		private void onRegistryKeyChanged(object sender, EventArgs e) {
-			this.setTrayIconVisible();
+			// The monitor calls from its own thread; the icon belongs to the window's thread.
+			this.BeginInvoke(new MethodInvoker(this.setTrayIconVisible));
 			// The monitor signals once per Start: re-arm it for the next change.
 			m_RegistryMonitor.Start();
 		}
