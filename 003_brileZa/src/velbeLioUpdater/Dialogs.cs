@@ -76,6 +76,38 @@ namespace velbeLioUpdater
 			Controls.AddRange(new Control[] { statusLabel, progressBar, cancel });
 		}
 
+		/// <summary>
+		/// Closing only hides the dialog: the updater closes it once the downloads are done and
+		/// again, from the installer's thread, when the install is done, so its window must stay.
+		/// </summary>
+		protected override void OnFormClosing(FormClosingEventArgs e)
+		{
+			e.Cancel = true;
+			Hide();
+		}
+
+		/// <summary>
+		/// Mono destroys the window when ShowDialog ends, which the updater's Hide does before the
+		/// install; the window is made again so that the installer's thread can still invoke on it.
+		/// </summary>
+		protected override void OnHandleDestroyed(EventArgs e)
+		{
+			base.OnHandleDestroyed(e);
+			if (!Disposing && !IsDisposed)
+			{
+				Application.Idle += recreateHandle;
+			}
+		}
+
+		private void recreateHandle(object sender, EventArgs e)
+		{
+			Application.Idle -= recreateHandle;
+			if (!IsDisposed && !IsHandleCreated)
+			{
+				CreateHandle();
+			}
+		}
+
 		public void UpdateProgress(int packagesDone, int totalPackages, DownloadProgressChangedEventArgs args)
 		{
 			statusLabel.Text = string.Format("Downloading {0} of {1}", packagesDone, totalPackages);

@@ -109,6 +109,12 @@ namespace velbeLioUpdater
 
 		private void manager_OnInstallDone(UpdaterUIManager.ErrorType error, string errorMessage)
 		{
+			// The installer reports from its own thread.
+			if (InvokeRequired)
+			{
+				BeginInvoke(new UpdaterUIManager.InstallDoneHandler(manager_OnInstallDone), error, errorMessage);
+				return;
+			}
 			switch (error)
 			{
 				case UpdaterUIManager.ErrorType.None:
