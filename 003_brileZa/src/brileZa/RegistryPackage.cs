@@ -44,14 +44,17 @@ namespace brileZa
 			}
 		}
 
+		/// <summary>
+		/// Registry key names ignore case, and so does the id here.
+		/// </summary>
 		public RegistryPackage Find(string packageId)
 		{
-			return Find(new GenericPackageComparer<RegistryPackage>(packageId).compare);
+			return Find(delegate(RegistryPackage item) { return string.Equals(item.PackageID, packageId, StringComparison.OrdinalIgnoreCase); });
 		}
 
 		public RegistryPackage Find(string packageId, string version)
 		{
-			return Find(new GenericPackageVersionComparer<RegistryPackage>(packageId, version).compare);
+			return Find(delegate(RegistryPackage item) { return string.Equals(item.PackageID, packageId, StringComparison.OrdinalIgnoreCase) && item.Version == version; });
 		}
 
 		public new void Add(RegistryPackage package)
