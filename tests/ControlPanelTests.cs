@@ -160,7 +160,7 @@ namespace velbeLio.Tests
         [Fact]
         public void ASecondStartOpensNoSecondWindow()
         {
-            string start = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "rentaTo");
+            string start = Path.Combine(Path.GetDirectoryName(typeof(Fixture).Assembly.Location), "rentaTo");
             using (Process first = Process.Start(new ProcessStartInfo(start) { UseShellExecute = false }))
             {
                 try

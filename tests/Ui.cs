@@ -12,8 +12,11 @@ namespace velbeLio.Tests
     /// <summary>Drives Windows Forms from the tests: dialogs, clicks and the message loop.</summary>
     public static class Ui
     {
-        /// <summary>Runs action, closing every window that opens meanwhile; returns their texts.</summary>
-        public static List<string> CloseDialogs(Action action)
+        /// <summary>
+        /// Runs action, answering every dialog that opens meanwhile (other windows are closed);
+        /// returns their texts.
+        /// </summary>
+        public static List<string> CloseDialogs(Action action, DialogResult answer = DialogResult.Cancel)
         {
             var texts = new List<string>();
             var known = new HashSet<Form>(Application.OpenForms.Cast<Form>());
@@ -21,10 +24,13 @@ namespace velbeLio.Tests
             {
                 timer.Tick += (s, e) =>
                 {
-                    foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => !known.Contains(f) && f.Visible).ToList())
+                    foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => !known.Contains(f) && f.Visible && f.GetType().Name != "ProgressDialog").ToList())
                     {
                         texts.Add(AllText(f));
-                        f.Close();
+                        if (f.Modal)
+                            f.DialogResult = answer;
+                        else
+                            f.Close();
                     }
                 };
                 timer.Start();
@@ -78,7 +84,7 @@ namespace velbeLio.Tests
         /// <summary>Folder of a test plug-in build (Signed, Unsigned, Foreign).</summary>
         public static string PluginFolder(string variant)
         {
-            return Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "tests", "plugins", variant));
+            return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(Fixture).Assembly.Location), "..", "tests", "plugins", variant));
         }
 
         public const string InstalledPackages = @"SOFTWARE\velbeLio\Updater\InstalledPackages\";

@@ -95,16 +95,17 @@ namespace velbeLioUpdater
 			base.OnHandleDestroyed(e);
 			if (!Disposing && !IsDisposed)
 			{
-				Application.Idle += recreateHandle;
-			}
-		}
-
-		private void recreateHandle(object sender, EventArgs e)
-		{
-			Application.Idle -= recreateHandle;
-			if (!IsDisposed && !IsHandleCreated)
-			{
-				CreateHandle();
+				Timer recreate = new Timer();
+				recreate.Interval = 1;
+				recreate.Tick += delegate
+				{
+					recreate.Dispose();
+					if (!IsDisposed && !IsHandleCreated)
+					{
+						CreateHandle();
+					}
+				};
+				recreate.Start();
 			}
 		}
 
