@@ -22,7 +22,6 @@ namespace velbeLio.Tests
         public DaemonTests()
         {
             form = new MainForm();
-            form.Show();
             form.HasShownNotification += (s, e) => shown++;
             icon = (NotifyIcon)Ui.Field(form, "AppIcon");
         }

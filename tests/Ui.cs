@@ -13,7 +13,7 @@ namespace velbeLio.Tests
     public static class Ui
     {
         /// <summary>
-        /// Runs action, answering every dialog that opens meanwhile (other windows are closed);
+        /// Runs action, closing every window that opens meanwhile (a licence gets the answer);
         /// returns their texts.
         /// </summary>
         public static List<string> CloseDialogs(Action action, DialogResult answer = DialogResult.Cancel)
@@ -27,7 +27,7 @@ namespace velbeLio.Tests
                     foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => !known.Contains(f) && f.Visible && f.GetType().Name != "ProgressDialog").ToList())
                     {
                         texts.Add(AllText(f));
-                        if (f.Modal)
+                        if (f.GetType().Name == "EulaDialog")
                             f.DialogResult = answer;
                         else
                             f.Close();

@@ -29,6 +29,16 @@ namespace velbeLio.Tests
             Fixture.Uninstall("ExampleModdedGame");
         }
 
+        /// <summary>
+        /// Makes this process read again what a setup (another process) wrote: Mono keeps a key's
+        /// values cached per process.
+        /// </summary>
+        static void ForgetCachedKey(string id)
+        {
+            string folder = Path.Combine(Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH"), "LocalMachine", Program.InstalledPackagesKey.Replace('\\', '/').ToLower(), id.ToLower());
+            typeof(RegistryKey).Assembly.GetType("Microsoft.Win32.KeyHandler").GetMethod("Drop", new[] { typeof(string) }).Invoke(null, new object[] { folder });
+        }
+
         static void Register(string id, string version)
         {
             using (RegistryKey key = Registry.LocalMachine.CreateSubKey(Program.InstalledPackagesKey + "\\" + id))
@@ -112,6 +122,7 @@ namespace velbeLio.Tests
             Assert.Null(Registry.LocalMachine.OpenSubKey(Program.InstalledPackagesKey + "\\ExampleFxBase"));
 
             Assert.Equal(new[] { "None", null }, Install(Start(), DialogResult.OK));
+            ForgetCachedKey("ExampleFxBase");
             Assert.Equal("1.0", Registry.GetValue(@"HKEY_LOCAL_MACHINE\" + Program.InstalledPackagesKey + @"\ExampleFxBase", "Version", null));
             Assert.Equal(new[] { "ExampleFxPack", "ExampleBrokenPackage" }, Offered(Start()));
 
