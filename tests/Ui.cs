@@ -6,6 +6,10 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.Win32;
+using Xunit;
+using Xunit.Abstractions;
+
+[assembly: TestCollectionOrderer("velbeLio.Tests.ByClassName", "velbeLio.Tests")]
 
 namespace velbeLio.Tests
 {
@@ -98,6 +102,18 @@ namespace velbeLio.Tests
         public static void RemovePackage(string id)
         {
             Registry.LocalMachine.DeleteSubKeyTree(InstalledPackages + id, false);
+        }
+    }
+
+    /// <summary>
+    /// Runs the test classes in the order of their names, so that each run meets the same state of
+    /// the shared display and registry.
+    /// </summary>
+    public class ByClassName : ITestCollectionOrderer
+    {
+        public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> testCollections)
+        {
+            return testCollections.OrderBy(c => c.DisplayName, StringComparer.Ordinal);
         }
     }
 }
