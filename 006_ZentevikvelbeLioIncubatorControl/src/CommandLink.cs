@@ -16,7 +16,7 @@ namespace Zentevik.velbeLio.Incubator.ControlPanel.Panels.HomePagePanel
         public CommandLink(Control container)
         {
             this.TextAlign = ContentAlignment.MiddleLeft;
-            this.Size = new Size(container.ClientSize.Width - container.Padding.Horizontal, 41);
+            this.MinimumSize = new Size(container.ClientSize.Width - container.Padding.Horizontal, 41);
         }
     }
 }
