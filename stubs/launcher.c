@@ -8,6 +8,8 @@
 #include <limits.h>
 #include <stdio.h>
 #include <stdlib.h>
+#include <string.h>
+#include <strings.h>
 #include <unistd.h>
 
 int mono_main(int argc, char **argv);
@@ -19,6 +21,10 @@ int main(int argc, char **argv)
     if (n <= 0)
         return 1;
     self[n] = 0;
+    /* Mono starts another managed program through its own executable, this one: run that program. */
+    size_t length = argc > 1 ? strlen(argv[1]) : 0;
+    if (length > 4 && strcasecmp(argv[1] + length - 4, ".exe") == 0)
+        return mono_main(argc, argv);
     snprintf(program, sizeof program, "%s.exe", self);
     char **args = calloc(argc + 2, sizeof *args);
     args[0] = argv[0];
