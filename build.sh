@@ -13,7 +13,8 @@ gcc -shared -fPIC -O2 -o bin/libDirectControlInterfaces.so stubs/DirectControlIn
 cp stubs/sc bin/sc
 [ -f bin/DirectControlDevices.txt ] || cp stubs/DirectControlDevices.txt bin/
 gcc -O2 -o bin/rentaTo stubs/launcher.c $(pkg-config --cflags --libs mono-2)
-mkdir -p bin/UpdateServer
+mkdir -p bin/FXGen bin/UpdateServer
+gcc -O2 -o bin/FXGen/fxgen stubs/FXGen/fxgen.c
 cp stubs/UpdateServer/packages.xml stubs/UpdateServer/licence.txt bin/UpdateServer/
 mcs -nologo -out:bin/UpdateServer/setup.exe stubs/UpdateServer/setup.cs
 for setup in $(grep -o 'setup="[^"]*"' stubs/UpdateServer/packages.xml | cut -d'"' -f2); do
