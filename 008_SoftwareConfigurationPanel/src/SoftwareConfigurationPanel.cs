@@ -823,6 +823,7 @@ namespace SoftwareConfigurationPanel
                 {
                     game.SelectedProfile = profile;
                     UpdateEffectIcons(profile);
+                    updateGameListItem(selectedGameId, profile);
 
                     // The name is stored as ToString(), but SetLastKnownProfileInCombo and
                     // ProfileByName match against Name. A profile restores only when the two
