@@ -108,7 +108,7 @@ namespace velbeLio.Tests
         }
 
         [Fact]
-        public void AGameBothProvidersReportIsListedOnceAsMerged()
+        public void AGameBothProvidersReportIsListedOnceAndItsModTakesOver()
         {
             // The later provider's data win; the profiles stay those of FXGen's game.
             ListViewItem row = Row(modded);
@@ -117,6 +117,19 @@ namespace velbeLio.Tests
             Assert.Equal("Racer", row.SubItems[3].Text);
 
             Assert.Single(list.Items.Cast<ListViewItem>(), i => (string)i.Tag == modded);
+
+            // With the mod installed, ticking "Use Mod" hands the effects to the mod.
+            Fixture.InstallGame("ExampleEffectsMod", "mod.exe");
+            form.Dispose();
+            Start();
+            Row(modded).Selected = true;
+            CheckBox mod = Ui.Find<CheckBox>(panel, "enableModCheckBox");
+            Assert.True(mod.Visible);
+            Assert.False(mod.Checked);
+            mod.Checked = true;
+            Assert.Equal("Disabled", Row(modded).SubItems[3].Text);
+            Assert.Same(Lit("rumble"), Ui.Find<PictureBox>(panel, "rumblePicture").Image);
+            Fixture.Uninstall("ExampleEffectsMod");
         }
 
         [Fact]
