@@ -46,9 +46,16 @@ namespace velbeLio.Tests
             Assert.True(Ui.Pump(() => list.Items.Count == 2));
         }
 
+        /// <summary>Leaves the panel (it stops watching the registry) and closes the control panel.</summary>
+        void Close()
+        {
+            form.onGotoPage("homePagePanel");
+            form.Dispose();
+        }
+
         public void Dispose()
         {
-            form.Dispose();
+            Close();
             foreach (Process p in Process.GetProcessesByName("fxgen"))
                 p.Kill();
             File.WriteAllText(gamesFile, savedGames);
@@ -87,7 +94,7 @@ namespace velbeLio.Tests
             Assert.NotSame(Lit("fan"), Ui.Find<PictureBox>(panel, "fanPicture").Image);
             Assert.Contains("|Ambient", File.ReadAllText(gamesFile));
 
-            form.Dispose();
+            Close();
             Start();
             Row(shooter).Selected = true;
             Assert.Equal("Ambient", Combo.Text);
@@ -120,7 +127,7 @@ namespace velbeLio.Tests
 
             // With the mod installed, ticking "Use Mod" hands the effects to the mod.
             Fixture.InstallGame("ExampleEffectsMod", "mod.exe");
-            form.Dispose();
+            Close();
             Start();
             Row(modded).Selected = true;
             CheckBox mod = Ui.Find<CheckBox>(panel, "enableModCheckBox");

@@ -33,6 +33,8 @@ namespace velbeLio.Tests
 
         public void Dispose()
         {
+            // Leaving the panel stops its registry monitoring.
+            form.onGotoPage("homePagePanel");
             form.Dispose();
             foreach (string key in new[] { "ExampleNativeGame", "ExampleModdedGame", "ExamplePatchedGame" })
                 Fixture.Uninstall(key);
