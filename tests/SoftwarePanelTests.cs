@@ -13,7 +13,7 @@ namespace velbeLio.Tests
     /// <summary>The software panel inside the control panel, with NativeGameDataProvider beside it.</summary>
     public class SoftwarePanelTests : IDisposable
     {
-        readonly string native, modded, player;
+        readonly string native, modded;
         readonly rentaTo form;
         readonly Control panel;
         readonly ListView list;
@@ -23,7 +23,6 @@ namespace velbeLio.Tests
             native = Fixture.InstallGame("ExampleNativeGame", "nativegame.exe", "Version 1.0 beta");
             modded = Fixture.InstallGame("ExampleModdedGame", "moddedgame.exe", "2.0");
             Registry.SetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\MediaPlayer", "Installation Directory", Fixture.NewFolder());
-            player = "wmplayer.exe";
             form = new rentaTo("softwareConfigurationPanel");
             form.Show();
             panel = form.Controls["softwareConfigurationPanel"];
