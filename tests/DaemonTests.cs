@@ -61,6 +61,9 @@ namespace velbeLio.Tests
         public void TheTrayIconFollowsTheSettingEveryTime()
         {
             Assert.True(icon.Visible);
+            Notify("Note", "touch", Path.Combine(Fixture.NewFolder(), "unused"));
+            Invoke("OnBalloonTipClosed", icon, EventArgs.Empty);
+            Assert.True(icon.Visible, "a closed balloon hid the icon that the setting shows");
             foreach (int value in new[] { 0, 1, 0 })
             {
                 Registry.SetValue(Updater, "AlwaysShowNotificationIcon", value);
@@ -89,7 +92,46 @@ namespace velbeLio.Tests
             ClickBalloon();
             Assert.True(Ui.Pump(() => File.Exists(marker)));
             Assert.False(File.Exists(marker + "2"));
+        }
 
+        static string[] CommandLine(Process process)
+        {
+            try { return File.ReadAllText("/proc/" + process.Id + "/cmdline").Split('\0'); }
+            catch (IOException) { return new string[0]; }
+        }
+
+        /// <summary>Waits for the control panel that the daemon started, stops it and returns its argument.</summary>
+        static string StartedControlPanel()
+        {
+            string[] commandLine = null;
+            Func<Process, bool> isControlPanel = p => (commandLine = CommandLine(p)).Length > 1 && commandLine[1].EndsWith("rentaTo.exe");
+            Process started = null;
+            Assert.True(Ui.Pump(() => (started = Process.GetProcesses().FirstOrDefault(isControlPanel)) != null));
+            string[] found = commandLine;
+            started.Kill();
+            Assert.True(Ui.Pump(() => CommandLine(started).Length <= 1));
+            Assert.Equal(typeof(MainForm).Assembly.Location.Replace("norteTec.exe", "rentaTo.exe"), found[1]);
+            return found[2];
+        }
+
+        [Fact]
+        public void DoubleClickAndAnEmptyCommandStartTheControlPanelFromItsInstallFolder()
+        {
+            const string ControlPanel = "{93F00A69-865C-4FEE-AB52-EF2312A28252}";
+            Ui.RegisterPackage(ControlPanel, Path.GetDirectoryName(typeof(MainForm).Assembly.Location));
+            try
+            {
+                Invoke("onDoubleClick", this, EventArgs.Empty);
+                Assert.Equal("", StartedControlPanel());
+
+                Notify("Update", "", "preferencesPanel");
+                ClickBalloon();
+                Assert.Equal("preferencesPanel", StartedControlPanel());
+            }
+            finally
+            {
+                Ui.RemovePackage(ControlPanel);
+            }
         }
     }
 }

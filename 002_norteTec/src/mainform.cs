@@ -46,7 +46,6 @@ namespace norteTec {
 			}
 			m_RegistryMonitor.RegistryChanged += new EventHandler(onRegistryKeyChanged);
 			m_RegistryMonitor.Start();
-			m_AlwaysShow = false;
 
 			//Allow form to receive Copy Data window messages
 			try {
@@ -77,7 +76,7 @@ namespace norteTec {
 				if (string.IsNullOrEmpty(path)) {
 					path = @"C:\Program Files\velbeLio\Control Panel";
 				}
-				path = '"' + path + @"\rentaTo.exe" + '"';
+				path = Path.Combine(path, "rentaTo.exe");
 
 				ProcessStartInfo pi = new ProcessStartInfo(path);
 				Process.Start(pi);
@@ -132,7 +131,7 @@ namespace norteTec {
 						path = @"C:\Program Files\velbeLio\Control Panel";
 					}
 
-					item.Command = '"' + path + @"\rentaTo.exe" + '"';
+					item.Command = Path.Combine(path, "rentaTo.exe");
 				}
 				try {
 					ProcessStartInfo psi = new ProcessStartInfo(item.Command, item.CommandArguments);
