@@ -109,6 +109,7 @@ namespace velbeLio.Tests
                 {
                     Ui.Find<Button>(form, "installButton").PerformClick();
                     Assert.True(Ui.Pump(() => result != null, 30000));
+                    Assert.True(Ui.Pump(() => form.Enabled && Ui.Find<Button>(form, "closeButton").Enabled), "the window stays disabled");
                 }, licenceAnswer);
                 Assert.Contains(dialogs, d => d.Contains("Example licence of the stand-in update server"));
                 return result;

@@ -77,18 +77,9 @@ namespace velbeLioUpdater
 		}
 
 		/// <summary>
-		/// Closing only hides the dialog: the updater closes it once the downloads are done and
-		/// again, from the installer's thread, when the install is done, so its window must stay.
-		/// </summary>
-		protected override void OnFormClosing(FormClosingEventArgs e)
-		{
-			e.Cancel = true;
-			Hide();
-		}
-
-		/// <summary>
-		/// Mono destroys the window when ShowDialog ends, which the updater's Hide does before the
-		/// install; the window is made again so that the installer's thread can still invoke on it.
+		/// Mono destroys the window when ShowDialog ends, which the updater's Close does once the
+		/// downloads are done; the window is made again so that the installer's thread can still
+		/// invoke on it when the install is done.
 		/// </summary>
 		protected override void OnHandleDestroyed(EventArgs e)
 		{
