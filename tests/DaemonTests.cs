@@ -70,7 +70,6 @@ namespace velbeLio.Tests
                 Assert.True(Ui.Pump(() => icon.Visible == (value == 1)), "AlwaysShowNotificationIcon " + value);
             }
         }
-    
 
         /// <summary>Clicks the balloon on screen (Mono draws it as a window of its own).</summary>
         static void ClickBalloon()
@@ -107,11 +106,10 @@ namespace velbeLio.Tests
             Func<Process, bool> isControlPanel = p => (commandLine = CommandLine(p)).Length > 1 && commandLine[1].EndsWith("rentaTo.exe");
             Process started = null;
             Assert.True(Ui.Pump(() => (started = Process.GetProcesses().FirstOrDefault(isControlPanel)) != null));
-            string[] found = commandLine;
             started.Kill();
             Assert.True(Ui.Pump(() => CommandLine(started).Length <= 1));
-            Assert.Equal(typeof(MainForm).Assembly.Location.Replace("norteTec.exe", "rentaTo.exe"), found[1]);
-            return found[2];
+            Assert.Equal(typeof(MainForm).Assembly.Location.Replace("norteTec.exe", "rentaTo.exe"), commandLine[1]);
+            return commandLine[2];
         }
 
         [Fact]
