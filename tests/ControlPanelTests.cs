@@ -70,7 +70,15 @@ namespace velbeLio.Tests
         public void StartWithPanelIdShowsItAndAnUnknownIdShowsTheErrorThenHome()
         {
             using (var form = Start("SignedTestPanel.A"))
-                Assert.Equal("SignedTestPanel.A", VisiblePanel(form).Name);
+            {
+                Control panel = VisiblePanel(form);
+                Assert.Equal("SignedTestPanel.A", panel.Name);
+                panel.Visible = false;
+                // The home page's own window must lie inside the form's, not only be Visible.
+                Control home = VisiblePanel(form);
+                Assert.Equal("homePagePanel", home.Name);
+                Assert.Equal(form.PointToScreen(home.Location), home.PointToScreen(Point.Empty));
+            }
 
             rentaTo unknown = null;
             var dialogs = Ui.CloseDialogs(() => unknown = Start("nosuchPanel"));

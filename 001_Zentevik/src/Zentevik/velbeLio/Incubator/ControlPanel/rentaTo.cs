@@ -72,7 +72,6 @@ namespace Zentevik.velbeLio.Incubator.ControlPanel
       InitializeComponent();
 
       this.installedPackagesMonitor.RegistryChanged = new EventHandler(this.onInstalledPackagesChanged);
-      CreatePanels();
 
       // Reading Handle creates the window handle here in the constructor, so the system menu can
       // be changed before the form is shown.
@@ -83,6 +82,8 @@ namespace Zentevik.velbeLio.Incubator.ControlPanel
 
       // add the About menu item
       InsertMenu(hMenu, 6, MF_BYPOSITION, IDM_ABOUT, "&About");
+      // The panels come after the form's handle, so that their windows are made inside the form's.
+      CreatePanels();
 
       // Null shows the home page. An unknown id throws inside onGotoPage, which is reported here
       // before falling back to home.
