@@ -154,21 +154,7 @@ namespace syroVan
 								shouldBeSelected = true;
 							}
 
-							// Check if package should be visible at all
-							bool isVisible = true;
-							// A package is hidden unless every exact required version is already
-							// installed, even when those requirements are themselves offered.
-							foreach(var requirement in package.RequiredPackages)
-							{
-								if(m_InstalledList.Find(requirement.PackageID, requirement.Version) == null)
-								{
-									isVisible = false;
-								}
-							}
-							if (isVisible)
-							{
-								m_UIPackageList.Add(new UIPackageItem(package, shouldBeSelected));
-							}
+							m_UIPackageList.Add(new UIPackageItem(package, shouldBeSelected));
 						}
 					}
 				}

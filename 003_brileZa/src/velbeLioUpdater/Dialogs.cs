@@ -74,6 +74,24 @@ namespace velbeLioUpdater
 			cancel.SetBounds(273, 64, 75, 25);
 			cancel.Click += delegate { cancelHandler(); };
 			Controls.AddRange(new Control[] { statusLabel, progressBar, cancel });
+			this.cancelHandler = cancelHandler;
+		}
+
+		cancelPressed cancelHandler;
+		const int WM_SYSCOMMAND = 0x0112;
+		const int SC_CLOSE = 0xF060;
+
+		/// <summary>
+		/// A close by the user (the window manager's close, Alt+F4) acts as Cancel.
+		/// </summary>
+		protected override void WndProc(ref Message m)
+		{
+			if (m.Msg == WM_SYSCOMMAND && ((int)m.WParam & 0xFFF0) == SC_CLOSE)
+			{
+				cancelHandler();
+				return;
+			}
+			base.WndProc(ref m);
 		}
 
 		/// <summary>
