@@ -83,14 +83,21 @@ namespace velbeLio.Tests
         public void NotificationsQueueAndAClickRunsTheCommand()
         {
             string marker = Path.Combine(Fixture.NewFolder(), "clicked");
-            Notify("First", "touch", marker);
+            Notify("First", "touch", marker + "1");
             Notify("Second", "touch", marker + "2");
-            Assert.Equal(new[] { "First", "Second" }, Queue.Select(i => i.Title));
+            Notify("Third", "touch", marker + "3");
+            Assert.Equal(new[] { "First", "Second", "Third" }, Queue.Select(i => i.Title));
             Assert.Equal(1, shown);
 
-            ClickBalloon();
-            Assert.True(Ui.Pump(() => File.Exists(marker)));
-            Assert.False(File.Exists(marker + "2"));
+            // Each click runs the command of the balloon clicked, then the next one shows.
+            for (int i = 1; i <= 3; i++)
+            {
+                ClickBalloon();
+                Assert.True(Ui.Pump(() => File.Exists(marker + i)), "notification " + i);
+                Assert.False(File.Exists(marker + (i + 1)));
+                Assert.Equal(Math.Min(i + 1, 3), shown);
+            }
+            Assert.Empty(Queue);
         }
 
         static string[] CommandLine(Process process)

@@ -24,6 +24,8 @@ namespace norteTec {
 		protected NotifyIcon AppIcon = new NotifyIcon();
 		RegistryMonitor m_RegistryMonitor;
 		bool m_AlwaysShow;
+		// A balloon of the queue's head is open; Mono raises BalloonTipClosed also for one already gone.
+		bool m_BalloonOpen;
 		public event EventHandler HasShownNotification;
 		private System.ComponentModel.IContainer components;
 
@@ -95,6 +97,10 @@ namespace norteTec {
 		}
 		//Stop showing notifications when the balloon buttons are pressed
 		private void OnBalloonTipClosed(object sender, EventArgs e) {
+			if (!m_BalloonOpen) {
+				return;
+			}
+			m_BalloonOpen = false;
 			if (m_QueuedNotifications.Count > 0) {
 				m_QueuedNotifications.Dequeue();
 			}
@@ -106,6 +112,7 @@ namespace norteTec {
 
 		//Run the application if clicked
 		private void OnBalloonTipClicked(object sender, EventArgs e) {
+			m_BalloonOpen = false;
 			if (m_QueuedNotifications.Count > 0) {
 				BalloonItem item = m_QueuedNotifications.Dequeue();
 				if (string.IsNullOrEmpty(item.Command) || string.Compare(item.Command, "rentaTo.exe", true) == 0) {
@@ -168,6 +175,7 @@ namespace norteTec {
 				AppIcon.Visible = true;
 				BalloonItem item = m_QueuedNotifications.Peek();
 				AppIcon.ShowBalloonTip(item.DurationSeconds, item.Title, item.Text, item.Icon);
+				m_BalloonOpen = true;
 				if (HasShownNotification != null) {
 					HasShownNotification(this, new EventArgs());
 				}
