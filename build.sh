@@ -6,7 +6,7 @@ set -euo pipefail
 cd "$(dirname "$0")"
 mkdir -p bin
 for lib in advapi32 user32 uxtheme mscoree; do
-  gcc -shared -fPIC -O2 -o "bin/lib$lib.so" "stubs/$lib.c" -lpthread
+  gcc -shared -fPIC -O2 -o "bin/lib$lib.so" "stubs/$lib.c" -lpthread -lX11
 done
 cp bin/libuser32.so bin/libUser32.so
 gcc -shared -fPIC -O2 -o bin/libDirectControlInterfaces.so stubs/DirectControlInterfaces.c -lpthread -ldl
@@ -14,7 +14,7 @@ cp stubs/sc bin/sc
 [ -f bin/DirectControlDevices.txt ] || cp stubs/DirectControlDevices.txt bin/
 gcc -O2 -o bin/rentaTo stubs/launcher.c $(pkg-config --cflags --libs mono-2)
 mkdir -p bin/FXGen bin/UpdateServer
-gcc -O2 -o bin/FXGen/fxgen stubs/FXGen/fxgen.c
+gcc -O2 -o bin/FXGen/fxgen stubs/FXGen/fxgen.c -lX11
 cp stubs/UpdateServer/packages.xml stubs/UpdateServer/licence.txt bin/UpdateServer/
 mcs -nologo -out:bin/UpdateServer/setup.exe stubs/UpdateServer/setup.cs
 for setup in $(grep -o 'setup="[^"]*"' stubs/UpdateServer/packages.xml | cut -d'"' -f2); do

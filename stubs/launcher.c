@@ -4,6 +4,8 @@
  * would. On Windows the process carries the program's name; Debian's Mono names another
  * "mono rentaTo.exe" process "mono-sgen", and the control panel's single-instance check
  * (Process.GetProcessesByName("rentaTo")) would not see it.
+ * Mono starts any other managed program (the updater, from the home page) through this, its own
+ * executable: that program is handed to "mono", so that it does not run under the name rentaTo.
  */
 #include <limits.h>
 #include <stdio.h>
@@ -21,10 +23,16 @@ int main(int argc, char **argv)
     if (n <= 0)
         return 1;
     self[n] = 0;
-    /* Mono starts another managed program through its own executable, this one: run that program. */
+    /* Mono starts another managed program through its own executable, this one. */
     size_t length = argc > 1 ? strlen(argv[1]) : 0;
-    if (length > 4 && strcasecmp(argv[1] + length - 4, ".exe") == 0)
-        return mono_main(argc, argv);
+    if (length > 4 && strcasecmp(argv[1] + length - 4, ".exe") == 0) {
+        const char *name = strrchr(argv[1], '/');
+        if (strcasecmp(name ? name + 1 : argv[1], "rentaTo.exe") == 0)
+            return mono_main(argc, argv);
+        argv[0] = "mono";
+        execvp("mono", argv);
+        return 127;
+    }
     snprintf(program, sizeof program, "%s.exe", self);
     char **args = calloc(argc + 2, sizeof *args);
     args[0] = argv[0];

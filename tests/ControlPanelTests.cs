@@ -186,6 +186,31 @@ namespace velbeLio.Tests
         }
 
         [Fact]
+        public void TheControlPanelStartsWhileTheUpdaterItStartedIsOpen()
+        {
+            // The home page starts the updater with Process.Start; Mono runs a managed program
+            // through its own executable, which for the control panel is the launcher bin/rentaTo.
+            string folder = Path.GetDirectoryName(typeof(Fixture).Assembly.Location);
+            string start = Path.Combine(folder, "rentaTo");
+            using (Process updater = Process.Start(new ProcessStartInfo(start, Path.Combine(folder, "velbeLioUpdater.exe")) { UseShellExecute = false }))
+            {
+                try
+                {
+                    Assert.False(updater.WaitForExit(8000));
+                    using (Process controlPanel = Process.Start(new ProcessStartInfo(start) { UseShellExecute = false }))
+                    {
+                        Assert.False(controlPanel.WaitForExit(8000), "the updater counted as a running control panel");
+                        controlPanel.Kill();
+                    }
+                }
+                finally
+                {
+                    updater.Kill();
+                }
+            }
+        }
+
+        [Fact]
         public void HelpLinkAndF1TellWhenTheHelpFileIsMissing()
         {
             using (var form = Start(null))

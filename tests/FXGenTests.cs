@@ -61,6 +61,7 @@ namespace velbeLio.Tests
             File.WriteAllText(gamesFile, savedGames);
             Ui.RemovePackage("{fxgen}");
             Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\velbeLio\Gaming FXGen", false);
+            Registry.CurrentUser.DeleteSubKeyTree(@"SOFTWARE\velbeLio\Gaming FXGen", false);
             Fixture.Uninstall("ExampleModdedGame");
         }
 
@@ -140,10 +141,16 @@ namespace velbeLio.Tests
         }
 
         [Fact]
-        public void ShowingThePanelStartsFXGenAndTheCopyrightNamesIt()
+        public void ShowingThePanelStartsFXGenAndHidingItWhileDisabledStopsIt()
         {
             Assert.True(Ui.Pump(() => Process.GetProcessesByName("fxgen").Length == 1));
             Assert.Contains("Kiss FFT", (string)panel.GetType().GetProperty("CopyrightText").GetValue(panel, null));
+
+            Registry.SetValue(@"HKEY_CURRENT_USER\SOFTWARE\velbeLio\Gaming FXGen", "Enabled", 0);
+            Ui.Click(Ui.Find<Button>(panel, "cancelButton"));
+            Assert.True(Ui.Pump(() => Process.GetProcessesByName("fxgen").Length == 0), "FXGen still runs");
+            Assert.False(form.IsDisposed);
+            Assert.True(form.Controls["homePagePanel"].Visible);
         }
     }
 }
