@@ -6,8 +6,11 @@
  *   HKEY_CURRENT_USER  -> $HOME/.mono/registry/CurrentUser
  * RegNotifyChangeKeyValue watches the key's folder (and its subfolders when asked) with inotify
  * and, on the first change that the filter names, signals the caller's event through the running
- * Mono, once, as Windows does. For a value change it first drops Mono's cached values of that key,
- * so that what another process wrote is read.
+ * Mono, once, as Windows does. Mono keeps a handler for every key folder that the process has
+ * opened, with its values: before signalling, the stand-in drops the handler of the key whose
+ * values changed, or of the subkey added or removed, so that the caller reads what is on disk (a
+ * removed key is gone, a new key has its values). Mono makes a new key's folder before its
+ * values.xml, so a new subkey is reported once its values are written (waiting at most a second).
  */
 #define _GNU_SOURCE
 #include <ctype.h>
@@ -172,7 +175,7 @@ static void *wait_for_change(void *arg)
     char buf[4096] __attribute__((aligned(__alignof__(struct inotify_event))));
     const char *changed = NULL;
     char changedDir[PATH_MAX];
-    int valueChanged = 0;
+    int valueChanged = 0, keyAdded = 0;
     while (!w->key->closed && !changed) {
         struct pollfd p = { w->fd, POLLIN, 0 };
         if (poll(&p, 1, 250) <= 0)
@@ -191,17 +194,22 @@ static void *wait_for_change(void *arg)
             int isValue = !(e->mask & IN_ISDIR) && e->len && strcmp(e->name, "values.xml") == 0
                 && (e->mask & (IN_CLOSE_WRITE | IN_MOVED_TO | IN_CREATE | IN_MODIFY));
             if ((isKey && (w->filter & REG_NOTIFY_CHANGE_NAME)) || (isValue && (w->filter & REG_NOTIFY_CHANGE_LAST_SET))) {
-                snprintf(changedDir, sizeof changedDir, "%s", dir);
+                snprintf(changedDir, sizeof changedDir, isKey ? "%s/%s" : "%s", dir, e->name);
                 changed = changedDir;
                 valueChanged = !isKey;
+                keyAdded = isKey && (e->mask & (IN_CREATE | IN_MOVED_TO));
                 break;
             }
         }
     }
     if (changed && !w->key->closed) {
-        if (valueChanged)
+        char values[PATH_MAX + 16];
+        snprintf(values, sizeof values, "%s/values.xml", changed);
+        for (int waited = 0; keyAdded && waited < 50 && access(values, F_OK) != 0; waited++)
+            usleep(20000);
+        if (valueChanged || keyAdded)
             usleep(100000); /* let the writer finish values.xml */
-        signal_mono(w->domain, w->event, valueChanged ? changed : NULL);
+        signal_mono(w->domain, w->event, changed);
     }
     close(w->fd);
     for (int i = 0; i < w->count; i++)

@@ -39,7 +39,7 @@ namespace velbeLio.Tests
 
         public void Dispose()
         {
-            foreach (string id in new[] { "{signed}", "{unsigned}", "{foreign}" })
+            foreach (string id in new[] { "{signed}", "{unsigned}", "{foreign}", "ExampleFxBase", "ExampleFxPack" })
                 Ui.RemovePackage(id);
         }
 
@@ -157,11 +157,16 @@ namespace velbeLio.Tests
             {
                 Assert.Empty(TestLinks(form));
 
-                Ui.RegisterPackage("{signed}", Ui.PluginFolder("Signed"));
-                Assert.True(Ui.Pump(() => TestLinks(form).Length == 3));
-
-                Ui.RemovePackage("{signed}");
-                Assert.True(Ui.Pump(() => TestLinks(form).Length == 0));
+                // Other processes make each change: the update server's setups, Mono's csharp shell.
+                foreach (string package in new[] { "ExampleFxBase_1.0", "ExampleFxPack_2.0" })
+                {
+                    string setup = Path.Combine(Path.GetDirectoryName(typeof(Fixture).Assembly.Location), "UpdateServer", package + ".exe");
+                    using (Process p = Process.Start(new ProcessStartInfo("mono", "\"" + setup + "\" \"/DIR=" + Ui.PluginFolder("Signed") + "\"") { UseShellExecute = false }))
+                        p.WaitForExit();
+                    Assert.True(Ui.Pump(() => TestLinks(form).Length == 3), package + " installed");
+                    Fixture.RunInOtherProcess("Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(@\"" + Ui.InstalledPackages + package.Split('_')[0] + "\");");
+                    Assert.True(Ui.Pump(() => TestLinks(form).Length == 0), package + " removed");
+                }
             }
         }
 

@@ -106,7 +106,7 @@ namespace velbeLio.Tests
         {
             Fixture.InstallGame("ExamplePatchedGame", "patchedgame.exe", "1.1");
             Assert.True(Ui.Pump(() => list.Items.Count == 4));
-            Fixture.Uninstall("ExampleModdedGame");
+            Fixture.RunInOtherProcess("Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(@\"" + Fixture.UninstallRoot + "ExampleModdedGame\");");
             Assert.True(Ui.Pump(() => list.Items.Count == 3));
             Assert.DoesNotContain(modded, list.Items.Cast<ListViewItem>().Select(i => (string)i.Tag));
         }
