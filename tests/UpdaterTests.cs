@@ -171,10 +171,11 @@ namespace velbeLio.Tests
                         HttpListenerContext context = listener.GetContext();
                         byte[] data = File.ReadAllBytes(Path.Combine(folder, Path.GetFileName(context.Request.Url.LocalPath)));
                         bool setup = context.Request.Url.LocalPath.EndsWith(".exe");
+                        int step = setup ? 1 : data.Length;
                         context.Response.ContentLength64 = data.Length;
-                        for (int sent = 0; sent < data.Length; sent += setup ? 1 : data.Length)
+                        for (int sent = 0; sent < data.Length; sent += step)
                         {
-                            context.Response.OutputStream.Write(data, sent, setup ? 1 : data.Length);
+                            context.Response.OutputStream.Write(data, sent, step);
                             Thread.Sleep(setup ? 20 : 0);
                         }
                         context.Response.Close();
