@@ -200,6 +200,19 @@ namespace velbeLio.Tests
         }
 
         [Fact]
+        public void InstallLeavesARequirementInstalledAtANewerVersion()
+        {
+            Register("ExampleFxBase", "1.5");
+            UpdaterUIManager manager = Start();
+            manager.UpdateItem("ExampleFxPack", "2.0", true);
+            Assert.Equal(new[] { "None", null }, Install(manager, DialogResult.OK));
+            foreach (string id in new[] { "ExampleFxBase", "ExampleFxPack" })
+                ForgetCachedKey(id);
+            Assert.Equal("1.5", Registry.GetValue(@"HKEY_LOCAL_MACHINE\" + Program.InstalledPackagesKey + @"\ExampleFxBase", "Version", null));
+            Assert.Equal("2.0", Registry.GetValue(@"HKEY_LOCAL_MACHINE\" + Program.InstalledPackagesKey + @"\ExampleFxPack", "Version", null));
+        }
+
+        [Fact]
         public void InstallRunsTheSetupsOfTheAcceptedPackages()
         {
             Assert.Equal(new[] { "EulasNotAccepted", null }, Install(Start(), DialogResult.Cancel));

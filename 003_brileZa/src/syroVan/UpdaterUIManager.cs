@@ -595,16 +595,16 @@ namespace syroVan
 		}
 
 		/// <summary>
-		/// Depth-first: requirements that are available and not installed at their exact version
-		/// are added before the package, and Contains keeps each package in once.
+		/// Depth-first: requirements that are available and not installed at an equal or newer
+		/// version are added before the package, and Contains keeps each package in once.
 		/// </summary>
 		private void addPackageToSortedList(AvailablePackage avPackage, List<AvailablePackage> packagesToInstallSorted)
 		{
 			foreach (BasePackage reqPackage in avPackage.RequiredPackages)
 			{
 				AvailablePackage reqAvPackage = m_AvailableList.Find(reqPackage.PackageID, reqPackage.Version);
-				RegistryPackage reqInstalledPackage = m_InstalledList.Find(reqPackage.PackageID, reqPackage.Version);
-				if (reqAvPackage != null && reqInstalledPackage == null)
+				RegistryPackage reqInstalledPackage = m_InstalledList.Find(reqPackage.PackageID);
+				if (reqAvPackage != null && (reqInstalledPackage == null || !reqInstalledPackage.IsNewerOrEqualVersionThan(reqPackage)))
 				{
 					addPackageToSortedList(reqAvPackage, packagesToInstallSorted);
 				}
