@@ -34,12 +34,13 @@ namespace velbeLio.Tests
         }
 
         /// <summary>
-        /// Makes this process read again what a setup (another process) wrote: Mono keeps a key's
-        /// values cached per process.
+        /// The version a setup (another process) registered for a package; Mono's cached key is
+        /// dropped first, as Mono keeps a key's values cached per process.
         /// </summary>
-        static void ForgetCachedKey(string id)
+        static object InstalledVersion(string id)
         {
             typeof(RegistryKey).Assembly.GetType("Microsoft.Win32.KeyHandler").GetMethod("Drop", new[] { typeof(string) }).Invoke(null, new object[] { KeyFolder(id) });
+            return Registry.GetValue(@"HKEY_LOCAL_MACHINE\" + Program.InstalledPackagesKey + "\\" + id, "Version", null);
         }
 
         /// <summary>The folder in which Mono keeps a package's key.</summary>
@@ -206,10 +207,8 @@ namespace velbeLio.Tests
             UpdaterUIManager manager = Start();
             manager.UpdateItem("ExampleFxPack", "2.0", true);
             Assert.Equal(new[] { "None", null }, Install(manager, DialogResult.OK));
-            foreach (string id in new[] { "ExampleFxBase", "ExampleFxPack" })
-                ForgetCachedKey(id);
-            Assert.Equal("1.5", Registry.GetValue(@"HKEY_LOCAL_MACHINE\" + Program.InstalledPackagesKey + @"\ExampleFxBase", "Version", null));
-            Assert.Equal("2.0", Registry.GetValue(@"HKEY_LOCAL_MACHINE\" + Program.InstalledPackagesKey + @"\ExampleFxPack", "Version", null));
+            Assert.Equal("1.5", InstalledVersion("ExampleFxBase"));
+            Assert.Equal("2.0", InstalledVersion("ExampleFxPack"));
         }
 
         [Fact]
@@ -221,10 +220,8 @@ namespace velbeLio.Tests
             UpdaterUIManager both = Start();
             both.UpdateItem("ExampleFxPack", "2.0", true);
             Assert.Equal(new[] { "None", null }, Install(both, DialogResult.OK));
-            foreach (string id in new[] { "ExampleFxBase", "ExampleFxPack" })
-                ForgetCachedKey(id);
-            Assert.Equal("1.0", Registry.GetValue(@"HKEY_LOCAL_MACHINE\" + Program.InstalledPackagesKey + @"\ExampleFxBase", "Version", null));
-            Assert.Equal("2.0", Registry.GetValue(@"HKEY_LOCAL_MACHINE\" + Program.InstalledPackagesKey + @"\ExampleFxPack", "Version", null));
+            Assert.Equal("1.0", InstalledVersion("ExampleFxBase"));
+            Assert.Equal("2.0", InstalledVersion("ExampleFxPack"));
             Assert.True(File.GetLastWriteTimeUtc(Path.Combine(KeyFolder("ExampleFxBase"), "values.xml")) < File.GetLastWriteTimeUtc(Path.Combine(KeyFolder("ExampleFxPack"), "values.xml")),
                 "the base's setup runs before the pack's");
             Assert.Equal(new[] { "ExampleBrokenPackage" }, Offered(Start()));
