@@ -123,6 +123,8 @@ namespace velbeLio.Tests
         public void DoubleClickAndAnEmptyCommandStartTheControlPanelFromItsInstallFolder()
         {
             const string ControlPanel = "{93F00A69-865C-4FEE-AB52-EF2312A28252}";
+            // With no control panel where the daemon looks, a double-click tells so and the daemon stays.
+            Assert.Contains("rentaTo.exe", Assert.Single(Ui.CloseDialogs(() => Invoke("onDoubleClick", this, EventArgs.Empty))));
             Ui.RegisterPackage(ControlPanel, Path.GetDirectoryName(typeof(MainForm).Assembly.Location));
             try
             {

@@ -148,6 +148,50 @@ namespace velbeLio.Tests
             Fixture.Uninstall("ExampleNativeGame");
         }
 
+        [Fact]
+        public void AGameWithoutAnInstallLocationIsFoundInItsUninstallersFolder()
+        {
+            string folder = Fixture.NewFolder();
+            File.WriteAllText(Path.Combine(folder, "nativegame.exe"), "");
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(Fixture.UninstallRoot + "ExampleNativeGame"))
+            {
+                key.SetValue("InstallLocation", "");
+                key.SetValue("UninstallString", Path.Combine(folder, "uninstall.exe"));
+            }
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(Fixture.UninstallRoot + "ExampleDatedGame"))
+                key.SetValue("UninstallString", "\"" + Path.Combine(folder, "uninstall.exe") + "\"");
+            var scanner = new NativeGameScanner();
+
+            var games = scanner.GetAvailableGames();
+
+            Assert.True(games.ContainsKey(Path.Combine(folder, "nativegame.exe").ToLower()));
+            var dated = new GameDataInterface(scanner.GetGameById(Path.Combine(folder, "datedgame.exe").ToLower()));
+            Assert.NotNull(dated.UpdateInfo);
+            Fixture.Uninstall("ExampleNativeGame");
+            Fixture.Uninstall("ExampleDatedGame");
+        }
+
+        [Fact]
+        public void AProgramGoneWhileTheListIsReadIsLeftOut()
+        {
+            var programs = new[] { "windowgame.exe", "windowgame.exe" }.Select(exe => Path.Combine(Fixture.NewFolder(), exe)).ToList();
+            var scanner = new NativeGameScanner();
+            foreach (string program in programs)
+            {
+                File.WriteAllText(program, "");
+                Assert.True(scanner.IsNative(program, "Example Window"));
+            }
+            var provider = GameDataAssemblyInterface.Create(typeof(GameDataProvider).Assembly);
+
+            using (IEnumerator<GameDataInterface> games = provider.Enumerate().GetEnumerator())
+            {
+                Assert.True(games.MoveNext());
+                programs.ForEach(File.Delete);
+                while (games.MoveNext())
+                    Assert.DoesNotContain(games.Current.Id, programs);
+            }
+        }
+
         [Theory]
         [InlineData("1.1", false)]
         [InlineData("1.2", true)]

@@ -188,6 +188,16 @@ namespace velbeLio.Tests
         }
 
         [Fact]
+        public void AFailedDownloadEndsACommitThatHasNoDownloadCallback()
+        {
+            var committer = new PackageListCommitter(new PackageInstaller(), new FileDownloader(downloads));
+            var package = new AvailablePackage("ExampleFxBase", "1.0") { SetupURL = new Uri(Path.Combine(downloads, "missing", "setup.exe")) };
+            string error = null;
+            committer.CommitPackages(new System.Collections.Generic.List<AvailablePackage> { package }, e => error = e);
+            Assert.True(Ui.Pump(() => error != null), "the commit-done callback was not called");
+        }
+
+        [Fact]
         public void ClosingTheProgressDialogCancelsTheDownload()
         {
             Uri list;

@@ -65,12 +65,14 @@ namespace norteTec {
 						if (keyInstalls != null) {
 							object value = keyInstalls.GetValue("InstallDir") as string;
 							path = (string)value;
+							keyInstalls.Close();
 						}
 					}
 					if (string.IsNullOrEmpty(path)) {
 						RegistryKey key = Registry.LocalMachine.OpenSubKey(REGKEY_UNINSTALL_CONTROLPANEL);
 						if (key != null) {
 							path = key.GetValue("Inno Setup: App Path") as string;
+							key.Close();
 						}
 					}
 				} catch (SystemException) {
@@ -80,8 +82,12 @@ namespace norteTec {
 				}
 				path = Path.Combine(path, "rentaTo.exe");
 
-				ProcessStartInfo pi = new ProcessStartInfo(path);
-				Process.Start(pi);
+				try {
+					ProcessStartInfo pi = new ProcessStartInfo(path);
+					Process.Start(pi);
+				} catch (Exception ex) {
+					MessageBox.Show(ex.Message + path);
+				}
 			}
 		}
 		private void setTrayIconVisible() {
@@ -124,12 +130,14 @@ namespace norteTec {
 							if (keyInstalls != null) {
 								object value = keyInstalls.GetValue("InstallDir") as string;
 								path = (string)value;
+								keyInstalls.Close();
 							}
 						}
 						if (string.IsNullOrEmpty(path)) {
 							RegistryKey key = Registry.LocalMachine.OpenSubKey(REGKEY_UNINSTALL_CONTROLPANEL);
 							if (key != null) {
 								path = key.GetValue("Inno Setup: App Path") as string;
+								key.Close();
 							}
 						}
 					} catch (SystemException) {

@@ -51,8 +51,7 @@ namespace Zentevik.velbeLio.Incubator.Utils
         /// <param name="pathList">The list of paths to append the found path to.</param>
         public static void AddInstalledPackagesPaths(RegistryKey baseKey, string installedPackagesKeyName, string installDirValueName, IList<string> pathList)
         {
-            // The key is opened read-only and the handles are never disposed, so they stay open
-            // until they are finalized.
+            // The key is opened read-only; each key is closed once read.
             RegistryKey packagesKey = baseKey.OpenSubKey(installedPackagesKeyName);
             if (packagesKey != null)
             {
@@ -67,6 +66,7 @@ namespace Zentevik.velbeLio.Incubator.Utils
                         // Non-string values are dropped by the "as" cast. A package with a missing
                         // value makes subkey null, and the resulting exception is caught below.
                         string installDir = subkey.GetValue(installDirValueName) as string;
+                        subkey.Close();
                         if (!string.IsNullOrEmpty(installDir) && !pathList.Contains(installDir))
                         {
                             // The list keeps insertion order, so paths added earlier, such as the
@@ -81,6 +81,7 @@ namespace Zentevik.velbeLio.Incubator.Utils
                         // bitness.
                     }
                 }
+                packagesKey.Close();
             }
         }
     }

@@ -221,7 +221,8 @@ namespace Zentevik.velbeLio.Incubator.ControlPanel
             if (!selected && !highlighted)
             {
                 // create a half-transparent black circle as a background
-                graphics.FillEllipse(new SolidBrush(Color.FromArgb(100, Color.Black)), new Rectangle(offsetX + position.X - 16, offsetY + position.Y - 16, 32, 32));
+                using (SolidBrush brush = new SolidBrush(Color.FromArgb(100, Color.Black)))
+                    graphics.FillEllipse(brush, new Rectangle(offsetX + position.X - 16, offsetY + position.Y - 16, 32, 32));
             }
 
             // Selected and highlighted can both hold, and then the highlight ring is drawn over
@@ -237,7 +238,8 @@ namespace Zentevik.velbeLio.Incubator.ControlPanel
             if (!enabled)
             {
                 // create a half-transparent black circle to indicate disabled-state
-                graphics.FillEllipse(new SolidBrush(Color.FromArgb(100, Color.Black)), new Rectangle(offsetX + position.X - 18, offsetY + position.Y - 18, 32, 32));
+                using (SolidBrush brush = new SolidBrush(Color.FromArgb(100, Color.Black)))
+                    graphics.FillEllipse(brush, new Rectangle(offsetX + position.X - 18, offsetY + position.Y - 18, 32, 32));
             }
         }
         #endregion drawing

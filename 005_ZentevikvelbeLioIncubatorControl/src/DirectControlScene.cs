@@ -95,6 +95,7 @@ namespace Zentevik.velbeLio.Incubator.ControlPanel
             stopHardwareService.StartInfo = startHardwareServiceInfo;
             stopHardwareService.Start();
             stopHardwareService.WaitForExit();
+            stopHardwareService.Dispose();
 
             // sc returns once the start request is issued, so this pause runs before the window is
             // registered with the driver.
@@ -266,11 +267,14 @@ namespace Zentevik.velbeLio.Incubator.ControlPanel
 				compassLocations[i].draw(g, Width/2-initialWidth/2, Height/2-initialHeight/2);
 
 			//border
-			Pen thePen = new Pen(new SolidBrush(Color.FromArgb(127, 157, 185)));
+			SolidBrush theBrush = new SolidBrush(Color.FromArgb(127, 157, 185));
+			Pen thePen = new Pen(theBrush);
 			g.DrawLine(thePen, 0, 0,                Width-1, 0);
 			g.DrawLine(thePen, 0, Height-1, Width-1, Height-1);
 			g.DrawLine(thePen, 0, 0,                0,       Height-1);
 			g.DrawLine(thePen, Width-1, 0, Width-1, Height-1);
+			thePen.Dispose();
+			theBrush.Dispose();
 		}
 
 		private void DirectControlScene_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)

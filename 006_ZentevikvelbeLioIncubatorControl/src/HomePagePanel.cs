@@ -96,6 +96,7 @@ namespace Zentevik.velbeLio.Incubator.ControlPanel.Panels.HomePagePanel
                     MessageBoxButtons.OK,
                     MessageBoxIcon.Hand);
             }
+            myProcess.Dispose();
         }
 
         /// <summary>
@@ -208,6 +209,7 @@ namespace Zentevik.velbeLio.Incubator.ControlPanel.Panels.HomePagePanel
                     // running over it throws. Only the first match is removed, and an unknown name
                     // does nothing.
                     this.commandLinkPanel.Controls.Remove(commandLink);
+                    commandLink.Dispose();
                     break;
                 }
             }

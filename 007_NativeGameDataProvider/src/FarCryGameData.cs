@@ -13,14 +13,14 @@ namespace NativeGameDataProvider
 
         /// <summary>
         /// The executable sits in the Bin32 subfolder; returns null when InstallLocation is
-        /// missing.
+        /// missing or empty.
         /// </summary>
         public override string Id
         {
             get
             {
                 string sLoc = (string)Key.GetValue("InstallLocation");
-                if (sLoc != null)
+                if (!string.IsNullOrEmpty(sLoc))
                 {
                     string subPath = Path.Combine(sLoc, "Bin32");
                     return Path.Combine(subPath, parent.ExeName).ToLower();

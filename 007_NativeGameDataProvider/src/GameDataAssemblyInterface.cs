@@ -47,10 +47,12 @@ namespace NativeGameDataProvider
 
         public IEnumerable<GameDataInterface> Enumerate()
         {
-            // The target's Enumerate must return something castable to IEnumerable<object>.
+            // The target's Enumerate must return something castable to IEnumerable<object>; its
+            // null items (a game not installed or already patched) are left out.
             foreach (object dat in (IEnumerable<object>)enumerate.Invoke(target, null))
             {
-                yield return new GameDataInterface(dat);
+                if (dat != null)
+                    yield return new GameDataInterface(dat);
             }
         }
 

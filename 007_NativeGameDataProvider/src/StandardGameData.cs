@@ -93,16 +93,16 @@ namespace NativeGameDataProvider
                 string sLoc = (string)Key.GetValue("InstallLocation");
                 string sDir = (string)Key.GetValue("InstallDir");
                 // Fallback order is InstallLocation, then InstallDir, then the directory of the
-                // UninstallString.
-                if (sLoc == null)
+                // UninstallString. An empty value counts as missing.
+                if (string.IsNullOrEmpty(sLoc))
                 {
-                    if (sDir != null)
+                    if (!string.IsNullOrEmpty(sDir))
                         return Path.Combine(sDir, parent.ExeName).ToLower();
                     sLoc = (string)Key.GetValue("UninstallString");
-                    sLoc = sLoc.Substring(1, sLoc.Length - 2); // Remove quotes.
-                    sLoc = Path.GetDirectoryName(sLoc);
+                    if (sLoc != null)
+                        sLoc = Path.GetDirectoryName(sLoc.Trim('"')); // Remove quotes, if any.
                 }
-                if(sLoc != null)
+                if(!string.IsNullOrEmpty(sLoc))
                     return Path.Combine(sLoc, parent.ExeName).ToLower();
                 throw new Exception("No InstallLocation found for: "+ parent.ExeName);
             }

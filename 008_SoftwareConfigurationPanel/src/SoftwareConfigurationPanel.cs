@@ -1187,7 +1187,7 @@ namespace SoftwareConfigurationPanel
 
             NativeGameDataProvider.GameDataInterface game = selectedGame.GameInterface;
 
-            if (game != null && !string.IsNullOrEmpty(profile.Name))
+            if (game != null && profile != null && !string.IsNullOrEmpty(profile.Name))
             {
                 // The current non-disabled profile is remembered before switching, so a later
                 // enable can restore it instead of falling back to the first combo entry.

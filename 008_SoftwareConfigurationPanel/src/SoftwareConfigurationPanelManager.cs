@@ -51,7 +51,7 @@ namespace SoftwareConfigurationPanel
       bool wasVerified = false;
 
       // Check that assembly is verfied 
-      if (!StrongNameSignatureVerificationEx(assemblyPath, false, ref wasVerified))
+      if (!StrongNameSignatureVerificationEx(assemblyPath, true, ref wasVerified))
       {
         return null;
       }

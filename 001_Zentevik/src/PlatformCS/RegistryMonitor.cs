@@ -127,7 +127,7 @@ namespace PlatformCS
             int result = RegNotifyChangeKeyValue(RegHandle, WatchSubTree, (int) Flags, changedEvent.SafeWaitHandle.DangerousGetHandle(), true);
             if (result != 0)
             {
-                throw new Exception("RegNotifyChangeKeyValue failed, error code: " + Marshal.GetLastWin32Error());
+                throw new Exception("RegNotifyChangeKeyValue failed, error code: " + result);
             }
             MonitorThread = new Thread(new ThreadStart(monitorThread));
             MonitorThread.IsBackground = true;

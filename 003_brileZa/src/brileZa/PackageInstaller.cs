@@ -73,6 +73,7 @@ namespace brileZa
 				catch (Exception e)
 				{
 					Trace.TraceError(e.ToString());
+					m_InstallerProcess.Dispose();
 					installNext();
 				}
 			}
@@ -90,6 +91,7 @@ namespace brileZa
             {
                 m_InstalledPackageCount++;
             }
+            m_InstallerProcess.Dispose();
 			// Runs on the process's exit event thread, not the thread that called install.
 			installNext();
 		}

@@ -38,6 +38,11 @@ namespace brileZa
 
       if (errorOccured)
       {
+        // Without a download callback the failure ends the commit.
+        if (m_DownloadDoneCallback == null)
+        {
+          m_CommitDoneCallback(errorMessage);
+        }
         return;
       }
 

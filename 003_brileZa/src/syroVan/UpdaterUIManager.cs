@@ -372,6 +372,7 @@ namespace syroVan
 					Form dialog = m_EULADialogFactory.getDialog(filesDownloaded[url]);
 
 					DialogResult result = dialog.ShowDialog();
+					dialog.Dispose();
 
 					if (result == DialogResult.OK)
 					{

@@ -109,9 +109,8 @@ namespace PlatformCS
             ret = RegNotifyChangeKeyValue(RegHandle, WatchSubTree, (int)Flags, changedEvent.SafeWaitHandle.DangerousGetHandle(), true);
             if (ret != 0)
             {
-                // The function returns its error code directly, so GetLastWin32Error may not
-                // reflect this failure.
-                throw new Exception("RegNotifyChangeKeyValue failed, error code: " + Marshal.GetLastWin32Error());
+                // The function returns its error code directly.
+                throw new Exception("RegNotifyChangeKeyValue failed, error code: " + ret);
             }
 
             MonitorThread = new Thread(monitorThread);

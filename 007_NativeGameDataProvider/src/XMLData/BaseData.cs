@@ -19,7 +19,7 @@ namespace NativeGameDataProvider.XMLData
         public static void SetTestMode(RegistryKey testRoot)
         {
             LocalMachine = testRoot.CreateSubKey("HKEY_LOCAL_MACHINE");
-            ClassesRoot = testRoot.CreateSubKey("ClassesRoot");
+            ClassesRoot = testRoot.CreateSubKey("HKEY_CLASSES_ROOT");
             CurrentUser = testRoot.CreateSubKey("HKEY_CURRENT_USER");
         }
         public abstract IGameData Open();

@@ -38,6 +38,8 @@ namespace NativeGameDataProvider.XMLData
                 installed = false;
             else
                 installed = true;
+            if (key != null)
+                key.Close();
 
             return new GameUpdateInfo(this, installed);  
         }

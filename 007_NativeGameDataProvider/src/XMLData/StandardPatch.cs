@@ -47,10 +47,11 @@ namespace NativeGameDataProvider.XMLData
                 if (FileVersion != null)
                 {
                     requiredVersion = FileVersion;
-                    // A missing InstallLocation makes Path.Combine throw here.
+                    // Without an InstallLocation or the file there is no version, so the patch
+                    // counts as not installed.
                     string installLocation = key.GetValue("InstallLocation") as string;
-                    string fileLocation = Path.Combine(installLocation, ExeName).ToLower();
-                    version = FileVersionInfo.GetVersionInfo(fileLocation).FileVersion;
+                    string fileLocation = Path.Combine(installLocation ?? string.Empty, ExeName).ToLower();
+                    version = installLocation != null && File.Exists(fileLocation) ? FileVersionInfo.GetVersionInfo(fileLocation).FileVersion : null;
                 }
                 else
                 {

@@ -25,14 +25,13 @@ namespace NativeGameDataProvider.XMLData
                 installed = false;
             else
             {
-                // A missing InstallLocation throws inside Path.Combine.
                 string installLocation = key.GetValue("InstallLocation") as string;
-                string fileLocation = Path.Combine(installLocation, ExeName).ToLower();
+                string fileLocation = Path.Combine(installLocation ?? string.Empty, ExeName).ToLower();
 
-                DateTime lastWrite = File.GetLastWriteTime(fileLocation);
+                DateTime lastWrite = installLocation != null ? File.GetLastWriteTime(fileLocation) : DateTime.MinValue;
 
-                // A missing file gives the minimum file time, which is always before the cutoff,
-                // so it counts as unpatched.
+                // A missing InstallLocation or file gives the minimum file time, which is always
+                // before the cutoff, so it counts as unpatched.
                 if (lastWrite > new DateTime(2007,12,17))
                 {
                     //returning a null, consumers are expected to NullRef check

@@ -17,13 +17,14 @@ namespace NativeGameDataProvider.XMLData
         public override IGameData Open()
         {
             RegistryKey key = LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\MediaPlayer");
-            if (key != null && KeyName != String.Empty)
+            if (key != null && !string.IsNullOrEmpty(KeyName))
             {
                 // The package counts as installed only if its key exists under the updater's
                 // InstalledPackages.
                 RegistryKey key2 = Registry.LocalMachine.OpenSubKey("SOFTWARE\\velbeLio\\Updater\\InstalledPackages\\" + KeyName);
                 if (key2 != null)   // package is installed
                 {
+                    key2.Close();
                     return new WMPData(key, true, null);
                 }
                 else    // package is not installed

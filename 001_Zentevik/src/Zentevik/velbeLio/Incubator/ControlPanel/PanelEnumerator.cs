@@ -120,7 +120,7 @@ namespace Zentevik.velbeLio.Incubator.ControlPanel
             {
                 bool verified = false;
 
-                bool autheticationResult = StrongNameSignatureVerificationEx(assemblyPath, false, ref verified);
+                bool autheticationResult = StrongNameSignatureVerificationEx(assemblyPath, true, ref verified);
 
                 return autheticationResult;
             }

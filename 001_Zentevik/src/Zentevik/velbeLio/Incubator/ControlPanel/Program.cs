@@ -98,8 +98,9 @@ namespace Zentevik.velbeLio.Incubator.ControlPanel
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                handleUncaughtException(e);
             }
 
             velbeLioLocalMutex.Close();

@@ -145,6 +145,7 @@ namespace Zentevik.velbeLio.Incubator.ControlPanel
               AboutBox box = new AboutBox();
               box.SetCopyrights(copyrightTexts.Values);
               box.ShowDialog();
+              box.Dispose();
               break;
           }
       } 
@@ -253,8 +254,12 @@ namespace Zentevik.velbeLio.Incubator.ControlPanel
     private void DeletePanel(String panelID)
     {
         Control panelControl = panels[panelID];
+        // A removed panel that is shown sends the user home first.
+        if (ReferenceEquals(getVisiblePanel(), panelControl))
+          onGotoPage("homePagePanel");
         panels.Remove(panelID);
         Controls.Remove(panelControl);
+        panelControl.Dispose();
         homePagePanel.RemoveCommandLink(panelID);
         copyrightTexts.Remove(panelID);
     }
