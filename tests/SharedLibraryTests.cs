@@ -174,7 +174,7 @@ namespace velbeLio.Tests
         [Fact]
         public void AProgramGoneWhileTheListIsReadIsLeftOut()
         {
-            var programs = new[] { "windowgame.exe", "windowgame.exe" }.Select(exe => Path.Combine(Fixture.NewFolder(), exe)).ToList();
+            var programs = Enumerable.Repeat("windowgame.exe", 2).Select(exe => Path.Combine(Fixture.NewFolder(), exe)).ToList();
             var scanner = new NativeGameScanner();
             foreach (string program in programs)
             {

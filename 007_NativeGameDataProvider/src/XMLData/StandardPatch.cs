@@ -50,8 +50,8 @@ namespace NativeGameDataProvider.XMLData
                     // Without an InstallLocation or the file there is no version, so the patch
                     // counts as not installed.
                     string installLocation = key.GetValue("InstallLocation") as string;
-                    string fileLocation = Path.Combine(installLocation ?? string.Empty, ExeName).ToLower();
-                    version = installLocation != null && File.Exists(fileLocation) ? FileVersionInfo.GetVersionInfo(fileLocation).FileVersion : null;
+                    string fileLocation = installLocation == null ? null : Path.Combine(installLocation, ExeName).ToLower();
+                    version = File.Exists(fileLocation) ? FileVersionInfo.GetVersionInfo(fileLocation).FileVersion : null;
                 }
                 else
                 {

@@ -26,9 +26,9 @@ namespace NativeGameDataProvider.XMLData
             else
             {
                 string installLocation = key.GetValue("InstallLocation") as string;
-                string fileLocation = Path.Combine(installLocation ?? string.Empty, ExeName).ToLower();
+                string fileLocation = installLocation == null ? null : Path.Combine(installLocation, ExeName).ToLower();
 
-                DateTime lastWrite = installLocation != null ? File.GetLastWriteTime(fileLocation) : DateTime.MinValue;
+                DateTime lastWrite = fileLocation == null ? DateTime.MinValue : File.GetLastWriteTime(fileLocation);
 
                 // A missing InstallLocation or file gives the minimum file time, which is always
                 // before the cutoff, so it counts as unpatched.

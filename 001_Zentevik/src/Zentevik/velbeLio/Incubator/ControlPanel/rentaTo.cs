@@ -256,7 +256,9 @@ namespace Zentevik.velbeLio.Incubator.ControlPanel
         Control panelControl = panels[panelID];
         // A removed panel that is shown sends the user home first.
         if (ReferenceEquals(getVisiblePanel(), panelControl))
+        {
           onGotoPage("homePagePanel");
+        }
         panels.Remove(panelID);
         Controls.Remove(panelControl);
         panelControl.Dispose();
