@@ -179,8 +179,8 @@ namespace Zentevik.velbeLio.Incubator.ControlPanel
 
                 Device thisDev;
 
-                idAndState = BitConverter.GetBytes(((IntPtr)m.WParam).ToInt32());
-                typeloc = BitConverter.GetBytes(((IntPtr)m.LParam).ToInt32());
+                idAndState = BitConverter.GetBytes(m.WParam.ToInt32());
+                typeloc = BitConverter.GetBytes(m.LParam.ToInt32());
 
                 if (idAndState[1] == 0)
                 {
@@ -216,7 +216,7 @@ namespace Zentevik.velbeLio.Incubator.ControlPanel
                     try
                     {
                         thisDev.height = (DeviceHeight)typeloc[2];
-                        thisDev.scalingFactor = (int)typeloc[3];
+                        thisDev.scalingFactor = typeloc[3];
 
                         thisDev.description = Marshal.PtrToStringAnsi(getDescription(thisDev.id));
                         thisDev.vendor = Marshal.PtrToStringAnsi(getVendor(thisDev.id));

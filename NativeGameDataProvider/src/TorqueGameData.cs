@@ -56,8 +56,7 @@ namespace NativeGameDataProvider
         /// </summary>
         public override int IconIndex(ImageList imageList)
         {
-            var file = Id.Replace(@".bin", @".exe");
-            var path = file;
+            var path = Id.Replace(@".bin", @".exe");
             try
             {
                 if (!imageList.Images.ContainsKey(path))

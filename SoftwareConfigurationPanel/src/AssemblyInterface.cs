@@ -14,8 +14,7 @@ namespace SoftwareConfigurationPanel
             get
             { 
                 // Each read creates a new panel.
-                object [] array = { new SoftwareConfigurationPanel()};   
-                return array;            
+                return new object[] { new SoftwareConfigurationPanel() };
             }
         }
     }

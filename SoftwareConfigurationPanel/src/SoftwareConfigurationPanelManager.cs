@@ -137,9 +137,9 @@ namespace SoftwareConfigurationPanel
             {
               // GameInterface queries the provider again, so this native check costs a provider
               // lookup.
-              GameDataInterface gameDataInteface = interfaceDictionary[gameData.Id].GameInterface;
+              GameDataInterface gameDataInterface = interfaceDictionary[gameData.Id].GameInterface;
 
-              if (!gameDataInteface.IsNative)
+              if (!gameDataInterface.IsNative)
               {
                 if (gameData != null)
                 {

@@ -63,8 +63,7 @@ namespace norteTec {
 					if (string.IsNullOrEmpty(path)) {
 						RegistryKey keyInstalls = Registry.LocalMachine.OpenSubKey(REGKEY_UPDATER_CONTROLPANEL);
 						if (keyInstalls != null) {
-							object value = keyInstalls.GetValue("InstallDir") as string;
-							path = (string)value;
+							path = keyInstalls.GetValue("InstallDir") as string;
 							keyInstalls.Close();
 						}
 					}
@@ -128,8 +127,7 @@ namespace norteTec {
 						if (string.IsNullOrEmpty(path)) {
 							RegistryKey keyInstalls = Registry.LocalMachine.OpenSubKey(REGKEY_UPDATER_CONTROLPANEL);
 							if (keyInstalls != null) {
-								object value = keyInstalls.GetValue("InstallDir") as string;
-								path = (string)value;
+								path = keyInstalls.GetValue("InstallDir") as string;
 								keyInstalls.Close();
 							}
 						}

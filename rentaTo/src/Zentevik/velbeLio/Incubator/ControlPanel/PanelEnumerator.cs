@@ -59,9 +59,7 @@ namespace Zentevik.velbeLio.Incubator.ControlPanel
         {
             Assembly assembly = Assembly.LoadFrom(assemblyPath);
 
-            PanelAssemblyInterface panelAssemblyInterface = PanelAssemblyInterface.Create(assembly);
-
-            return panelAssemblyInterface;
+            return PanelAssemblyInterface.Create(assembly);
         }
 
         private void enumerateOverDirectories()
@@ -120,9 +118,7 @@ namespace Zentevik.velbeLio.Incubator.ControlPanel
             {
                 bool verified = false;
 
-                bool autheticationResult = StrongNameSignatureVerificationEx(assemblyPath, true, ref verified);
-
-                return autheticationResult;
+                return StrongNameSignatureVerificationEx(assemblyPath, true, ref verified);
             }
 
             return false;

@@ -78,7 +78,7 @@ namespace Zentevik.velbeLio.Incubator.ControlPanel
       IntPtr hMenu = GetSystemMenu(this.Handle, false);
 
       // add a blank separator
-      InsertMenu(hMenu, 5, (int)(MF_SEPARATOR | MF_BYPOSITION), 0, string.Empty);
+      InsertMenu(hMenu, 5, MF_SEPARATOR | MF_BYPOSITION, 0, string.Empty);
 
       // add the About menu item
       InsertMenu(hMenu, 6, MF_BYPOSITION, IDM_ABOUT, "&About");
@@ -380,8 +380,8 @@ namespace Zentevik.velbeLio.Incubator.ControlPanel
       if (RetrieveFormLocation(REG_KEY_SETTINGS, ref storedLocation))
       {
         // Uses the working area of the screen the stored rectangle mostly lies on.
-        Rectangle availabelRegion = Screen.GetWorkingArea(storedLocation);
-        location = FitToBounds(storedLocation, availabelRegion);
+        Rectangle availableRegion = Screen.GetWorkingArea(storedLocation);
+        location = FitToBounds(storedLocation, availableRegion);
       }
       else
       {
